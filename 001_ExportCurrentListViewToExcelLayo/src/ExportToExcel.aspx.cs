@@ -12,7 +12,6 @@ namespace ExportCurrentListViewToExcel.Layouts.ExportCurrentListViewToExcel {
     using System.Collections.Generic;
     using System.Data;
     using System.IO;
-    using Microsoft.SharePoint.Administration;
     using System.Web;
 
     public class ExportToExcel : LayoutsPageBase {

@@ -7,12 +7,6 @@ using System.Text;
 using Microsoft.SharePoint;
 using System.Data;
 using NPOI.HSSF.UserModel;
-
-using NPOI.SS.Util;
-
-using NPOI.HPSF;
-using NPOI.POIFS.FileSystem;
-using NPOI.Util;
 using NPOI.HSSF.Util;
 namespace SharePointConsoleApplication1
 {
