@@ -37,6 +37,28 @@ public class ProgramTests {
         return XDocument.Load(Path.Combine(farm, "excel", "web.xml")).Root.Elements("list").Single(l => (string)l.Attribute("title") == title);
     }
 
+    // The first sheet's rows, as the text of their cells.
+    internal static string[][] ReadSheet(string path) {
+        using (FileStream file = File.OpenRead(path)) {
+            ISheet sheet = new HSSFWorkbook(file).GetSheetAt(0);
+            return Enumerable.Range(0, sheet.LastRowNum + 1).Select(r => sheet.GetRow(r).Cells.Select(c => c.StringCellValue).ToArray()).ToArray();
+        }
+    }
+
+    // The view "我的任务" of the list "任务" shows Title, Status and DueDate, not Body, which stands before Status.
+    internal static void AssertViewExported(string farm, string path) {
+        string[][] rows = ReadSheet(path);
+        Assert.Equal(new[] { "标题", "状态", "截止日期" }, rows[0]);
+        Assert.Equal(List(farm, "任务").Elements("item").Select(i => new[] { "Title", "Status", "DueDate" }.Select(f => (string)i.Attribute(f)).ToArray()), rows.Skip(1));
+    }
+
+    [Fact]
+    public void ExportsTheViewToTestXls() {
+        string farm = CopyFarm();
+        Run(farm, "SharePointConsoleApplication1.exe", "export");
+        AssertViewExported(farm, Path.Combine(farm, "test.xls"));
+    }
+
     [Fact]
     public void AddsTheItemsToTheListExcel() {
         string farm = CopyFarm();

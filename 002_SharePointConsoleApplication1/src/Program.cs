@@ -14,7 +14,10 @@ namespace SharePointConsoleApplication1
     {
         static void Main(string[] args)
         {
-            Additems();
+            if (args.Length > 0 && args[0] == "export")
+                NewMethod();
+            else
+                Additems();
         }
 
         private static void Additems()
@@ -85,14 +88,8 @@ namespace SharePointConsoleApplication1
                  
                     int colCount = oDataTable.Columns.Count;
 
-                    for (int i = 0; i < colCount; i++)
+                    for (int i = 0; i < oDataTable.Columns.Count; i++)
                     {
-                        // The loop stops as soon as the table holds exactly as many columns as the
-                        // view has fields, so columns not reached by then get no header cell.
-                        if (oDataTable.Columns.Count == lstViewFieldName.Count)
-                        {
-                            break;
-                        }
                         //录入header
                         if (lstViewFieldName.Contains(oDataTable.Columns[i].ColumnName))
                         {//视图中存在列名
