@@ -20,7 +20,7 @@ public class ProgramTests {
 
     // Runs a program as its users do: under Mono, in the farm's folder, standard input closed.
     internal static string Run(string farm, string program, string arguments) {
-        ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, program) + "\" " + arguments) {
+        ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + program + "\" " + arguments) {
             UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = farm
         };
         start.EnvironmentVariables["SHAREPOINT_FARM"] = farm;
@@ -55,14 +55,14 @@ public class ProgramTests {
     [Fact]
     public void ExportsTheViewToTestXls() {
         string farm = CopyFarm();
-        Run(farm, "SharePointConsoleApplication1.exe", "export");
+        Run(farm, Path.Combine(Bin, "SharePointConsoleApplication1.exe"), "export");
         AssertViewExported(farm, Path.Combine(farm, "test.xls"));
     }
 
     [Fact]
     public void AddsTheItemsToTheListExcel() {
         string farm = CopyFarm();
-        Run(farm, "SharePointConsoleApplication1.exe", "");
+        Run(farm, Path.Combine(Bin, "SharePointConsoleApplication1.exe"), "");
         string[] titles = List(farm, "Excel").Elements("item").Select(i => (string)i.Attribute("Title")).ToArray();
         Assert.Equal(Enumerable.Range(5000, 95000).Select(x => "我的任务" + x), titles);
     }

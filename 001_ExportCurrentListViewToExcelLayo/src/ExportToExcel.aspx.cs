@@ -144,6 +144,7 @@ namespace ExportCurrentListViewToExcel.Layouts.ExportCurrentListViewToExcel {
         private string CreateExcelFileToSharePoint(HSSFWorkbook p_ExcelWorkBokk, string p_fileName) {
             MemoryStream fileMemoryStream = new MemoryStream();
             p_ExcelWorkBokk.Write(fileMemoryStream);
+            fileMemoryStream.Position = 0;
             string fileTitle = string.Format("{0}.xls", p_fileName);
             this.Web.AllowUnsafeUpdates = true;
             SPFile spFile;
