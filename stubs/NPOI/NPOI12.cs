@@ -38,11 +38,11 @@ namespace NPOI.HSSF.Util {
 namespace NPOI.SS.UserModel {
     using N = npoi2::NPOI.SS.UserModel;
 
-    public enum HorizontalAlignment { CENTER = N.HorizontalAlignment.Center }
+    public enum HorizontalAlignment { CENTER = (int)N.HorizontalAlignment.Center }
 
-    public enum FontBoldWeight { BOLD = N.FontBoldWeight.Bold }
+    public enum FontBoldWeight { BOLD = (int)N.FontBoldWeight.Bold }
 
-    public enum CellBorderType { THIN = N.BorderStyle.Thin }
+    public enum CellBorderType { THIN = (int)N.BorderStyle.Thin }
 
     public class CellStyle {
         internal readonly N.ICellStyle Style;
