@@ -178,7 +178,8 @@ namespace ExportCurrentListViewToExcel.Layouts.ExportCurrentListViewToExcel {
             cellStyle.BorderLeft = CellBorderType.THIN;
             cellStyle.BorderRight = CellBorderType.THIN;
             cellStyle.BorderTop = CellBorderType.THIN;
-            cellStyle.FillBackgroundColor = HSSFColor.RED.index; //Red
+            cellStyle.FillForegroundColor = HSSFColor.RED.index; //Red
+            cellStyle.FillPattern = FillPatternType.SOLID_FOREGROUND;
             return cellStyle;
         }
 

@@ -148,7 +148,8 @@ namespace SharePointConsoleApplication1
             headerStyle.BorderLeft = NPOI.SS.UserModel.CellBorderType.THIN;
             headerStyle.BorderRight = NPOI.SS.UserModel.CellBorderType.THIN;
             headerStyle.BorderTop = NPOI.SS.UserModel.CellBorderType.THIN;
-            headerStyle.FillBackgroundColor = HSSFColor.RED.index;
+            headerStyle.FillForegroundColor = HSSFColor.RED.index;
+            headerStyle.FillPattern = NPOI.SS.UserModel.FillPatternType.SOLID_FOREGROUND;
             return headerStyle;
         }
         static NPOI.SS.UserModel.CellStyle SetBodyStyle(HSSFWorkbook p_workbook)

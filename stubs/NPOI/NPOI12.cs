@@ -44,6 +44,8 @@ namespace NPOI.SS.UserModel {
 
     public enum CellBorderType { THIN = (int)N.BorderStyle.Thin }
 
+    public enum FillPatternType { SOLID_FOREGROUND = (int)N.FillPattern.SolidForeground }
+
     public class CellStyle {
         internal readonly N.ICellStyle Style;
 
@@ -56,7 +58,8 @@ namespace NPOI.SS.UserModel {
         public CellBorderType BorderLeft { set { Style.BorderLeft = (N.BorderStyle)value; } }
         public CellBorderType BorderRight { set { Style.BorderRight = (N.BorderStyle)value; } }
         public CellBorderType BorderTop { set { Style.BorderTop = (N.BorderStyle)value; } }
-        public short FillBackgroundColor { set { Style.FillBackgroundColor = value; } }
+        public short FillForegroundColor { set { Style.FillForegroundColor = value; } }
+        public FillPatternType FillPattern { set { Style.FillPattern = (N.FillPattern)value; } }
 
         public void SetFont(Font font) {
             Style.SetFont(font.Value);
