@@ -3,7 +3,7 @@ using Xunit;
 
 public class ExportToExcelTests {
     // The example runs from its own folder, which is its web root.
-    private static readonly string Example = Path.Combine(ProgramTests.Bin.Replace(Path.Combine("tests", "bin"), Path.Combine("001_ExportCurrentListViewToExcelLayo", "example", "bin")), "ExportToExcelExample.exe");
+    private static readonly string Example = Path.Combine(ProgramTests.Bin.Replace(Path.Combine("tests", "bin"), Path.Combine("ExportCurrentListViewToExcel", "example", "bin")), "ExportToExcelExample.exe");
 
     [Fact]
     public void StoresTheViewInTheLibraryAndClosesTheDialog() {
