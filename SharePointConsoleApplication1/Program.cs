@@ -26,7 +26,6 @@ namespace SharePointConsoleApplication1
             {
                 using (SPWeb oWeb = oSite.OpenWeb())
                 {
-                    Hashtable hsMapList = new Hashtable();
                     SPList oList = oWeb.Lists["Excel"];
 
                     // This adds 95,000 items, numbered 5000 to 99999, and saves each one
@@ -86,7 +85,6 @@ namespace SharePointConsoleApplication1
                     NPOI.SS.UserModel.Sheet sheet = wb.CreateSheet("new sheet");
                     NPOI.SS.UserModel.Row headerRow = sheet.CreateRow(0);//创建第一行
                  
-                    int colCount = oDataTable.Columns.Count;
 
                     for (int i = 0; i < oDataTable.Columns.Count; i++)
                     {
@@ -163,7 +161,6 @@ namespace SharePointConsoleApplication1
         }
         static int SetCulomnWidth(string p_fieldName)
         { 
-           byte[] strByte=System.Text.Encoding.Default.GetBytes(p_fieldName);
            // Width depends only on the character count, so a 4-character title gives 27 and an
            // empty one gives 3.
            return (2 * p_fieldName.Length + 1)*3 ;

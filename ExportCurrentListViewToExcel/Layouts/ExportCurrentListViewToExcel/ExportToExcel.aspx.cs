@@ -30,7 +30,6 @@ namespace ExportCurrentListViewToExcel.Layouts.ExportCurrentListViewToExcel {
             string p_ListId = Request.QueryString["listid"];
             string p_ViewId = Request.QueryString["viewid"];
             string p_SourceUrl = Request.QueryString["source"];
-            string p_WebUrl = this.Web.Url;
             this.ALongActionWithProgressIndicator(p_ListId, p_ViewId, p_SourceUrl);
         }
 
