@@ -15,7 +15,7 @@ namespace SharePointConsoleApplication1
         static void Main(string[] args)
         {
             if (args.Length > 0 && args[0] == "export")
-                NewMethod();
+                ExportViewToExcel();
             else
                 Additems();
         }
@@ -43,7 +43,7 @@ namespace SharePointConsoleApplication1
             // This keeps the console open until input arrives.
             Console.Read();
         }
-        private static void NewMethod() 
+        private static void ExportViewToExcel() 
         { 
         
           using (SPSite oSite = new SPSite("http://sharepoint.example/excel"))
@@ -91,16 +91,16 @@ namespace SharePointConsoleApplication1
                         //录入header
                         if (lstViewFieldName.Contains(oDataTable.Columns[i].ColumnName))
                         {//视图中存在列名
-                            string strCulomnName = hsMapList[oDataTable.Columns[i].ColumnName].ToString();//列头字段名称
+                            string strColumnName = hsMapList[oDataTable.Columns[i].ColumnName].ToString();//列头字段名称
                             // After removals, i is the column's current position, so this header
                             // sits above the data cells written at j below.
                             NPOI.SS.UserModel.Cell headerCell = headerRow.CreateCell(i);//创建一个列(类似于Excel中的一个表格)
-                            headerCell.SetCellValue(strCulomnName);//裁剪列名（把视图中的一列字段显示为report中此列的表头)
+                            headerCell.SetCellValue(strColumnName);//裁剪列名（把视图中的一列字段显示为report中此列的表头)
                             headerCell.CellStyle = headerStyle;
 
                             // Width is set in 1/256ths of a character; a 4-character title gives
                             // (2*4+1)*3 = 27 characters, so 6912 units.
-                            sheet.SetColumnWidth(i,SetCulomnWidth(strCulomnName)*256);
+                            sheet.SetColumnWidth(i,SetColumnWidth(strColumnName)*256);
                         }
                         else
                         {//视图中列不存在列名
@@ -159,7 +159,7 @@ namespace SharePointConsoleApplication1
             bodyStyle.BorderTop = NPOI.SS.UserModel.CellBorderType.THIN;
             return bodyStyle;
         }
-        static int SetCulomnWidth(string p_fieldName)
+        static int SetColumnWidth(string p_fieldName)
         { 
            // Width depends only on the character count, so a 4-character title gives 27 and an
            // empty one gives 3.

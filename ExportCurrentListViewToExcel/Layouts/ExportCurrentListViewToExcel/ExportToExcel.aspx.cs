@@ -105,7 +105,7 @@ namespace ExportCurrentListViewToExcel.Layouts.ExportCurrentListViewToExcel {
                     Cell headerCell = headerRow.CreateCell(i);
                     headerCell.SetCellValue(fieldName);
                     headerCell.CellStyle = headerStyle;
-                    sheet1.SetColumnWidth(i, this.SetCulomnWidth(fieldName) * 256);
+                    sheet1.SetColumnWidth(i, this.SetColumnWidth(fieldName) * 256);
                 } else {
                     p_ItemsData.Columns.Remove(p_ItemsData.Columns[i].ColumnName);
                     i--;
@@ -137,12 +137,12 @@ namespace ExportCurrentListViewToExcel.Layouts.ExportCurrentListViewToExcel {
         /// <summary>
         /// 为SharePoint创建Excel文件
         /// </summary>
-        /// <param name="p_ExcelWorkBokk"></param>
+        /// <param name="p_ExcelWorkBook"></param>
         /// <param name="p_fileName"></param>
         /// <returns></returns>
-        private string CreateExcelFileToSharePoint(HSSFWorkbook p_ExcelWorkBokk, string p_fileName) {
+        private string CreateExcelFileToSharePoint(HSSFWorkbook p_ExcelWorkBook, string p_fileName) {
             MemoryStream fileMemoryStream = new MemoryStream();
-            p_ExcelWorkBokk.Write(fileMemoryStream);
+            p_ExcelWorkBook.Write(fileMemoryStream);
             fileMemoryStream.Position = 0;
             string fileTitle = string.Format("{0}.xls", p_fileName);
             this.Web.AllowUnsafeUpdates = true;
@@ -191,7 +191,7 @@ namespace ExportCurrentListViewToExcel.Layouts.ExportCurrentListViewToExcel {
             return cellStyle;
         }
 
-        private int SetCulomnWidth(string p_fieldName) {
+        private int SetColumnWidth(string p_fieldName) {
             return (2 * p_fieldName.Length + 1) * 3;
         }
         #endregion
